@@ -3,7 +3,6 @@ namespace Talneren.Loyalty.BpmCrm.Import
     using BPMSoft.Core;
     using BPMSoft.Core.DB;
     using BPMSoft.Core.Entities;
-    using BPMSoft.Core.Factories;
 
     /// <summary>
     /// Writes one row per import message into the ExcelImportLog table, tagged with the imported
