@@ -114,6 +114,7 @@ namespace Talneren.Loyalty.BpmCrm.Import.Tests
             Assert.Equal(new DateTime(2026, 3, 1), utils.GetDateTime("2026-03-01"));
             Assert.Equal(new DateTime(2023, 3, 15), utils.GetDateTime("45000"));
             Assert.Null(utils.GetDateTime("abc"));
+            Assert.Null(utils.GetDateTime("79990001122"));
         }
 
         private ImportResult Import(params string[][] rows)

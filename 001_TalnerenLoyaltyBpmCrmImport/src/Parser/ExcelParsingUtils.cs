@@ -30,12 +30,19 @@ namespace Talneren.Loyalty.BpmCrm.Import.Parser
             }
 
             // A date cell may arrive as its serial number. For example, "45000" parses as a double
-            // and becomes the matching date through FromOADate.
+            // and becomes the matching date through FromOADate. A number outside the serial date
+            // range, such as a phone number, gives null.
             success = double.TryParse(input, NumberStyles.Any,
                 CultureInfo.CurrentCulture, out double oaDate);
             if (success)
             {
-                return DateTime.FromOADate(oaDate);
+                try
+                {
+                    return DateTime.FromOADate(oaDate);
+                }
+                catch (ArgumentException)
+                {
+                }
             }
 
             return null;
