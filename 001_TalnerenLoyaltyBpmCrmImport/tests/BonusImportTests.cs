@@ -105,6 +105,28 @@ namespace Talneren.Loyalty.BpmCrm.Import.Tests
         }
 
         [Fact]
+        public void DuplicateLookupCodeFailsTheRunAndIsLogged()
+        {
+            AddCode("SmrBonusType", "type" + _key);
+            AddCode("SmrBonusType", "type" + _key);
+            try
+            {
+                Import(new[] { "phone" + _key, null, null, "type" + _key, "Accrual", "10", "2026-01-01" });
+
+                for (var i = 0; i < 300 && Logs().Count == 0; i++)
+                {
+                    Thread.Sleep(100);
+                }
+
+                Assert.Contains("type" + _key, Logs().Single());
+            }
+            finally
+            {
+                Query("DELETE FROM \"SmrBonusType\" WHERE \"Code\" = $1", "type" + _key);
+            }
+        }
+
+        [Fact]
         public void ExcelParsingUtilsReadsNumbersDatesAndDateSerials()
         {
             var utils = new ExcelParsingUtils();

@@ -34,7 +34,8 @@ namespace Talneren.Loyalty.BpmCrm.Import.Bonus
             try
             {
                 // The lookups are loaded once per run. Duplicate codes or names in the tables make
-                // Add throw, and then the whole run fails before any row is saved.
+                // Add throw, and then the whole run fails before any row is saved. A failed run is
+                // logged, with no row number.
                 FillDictionaries();
                 int successAddBonusesCount = 0;
                 var bonusesCount = bonuses.Count;
@@ -54,6 +55,7 @@ namespace Talneren.Loyalty.BpmCrm.Import.Bonus
             }
             catch (Exception ex)
             {
+                _logger.Write(ex.Message, ex.StackTrace);
                 return new ImportResult(false, ex.Message);
             }
         }
