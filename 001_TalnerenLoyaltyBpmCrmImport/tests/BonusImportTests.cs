@@ -113,12 +113,7 @@ namespace Talneren.Loyalty.BpmCrm.Import.Tests
             {
                 Import(new[] { "phone" + _key, null, null, "type" + _key, "Accrual", "10", "2026-01-01" });
 
-                for (var i = 0; i < 300 && Logs().Count == 0; i++)
-                {
-                    Thread.Sleep(100);
-                }
-
-                Assert.Contains("type" + _key, Logs().Single());
+                Assert.Contains("type" + _key, WaitFor(Logs).Single());
             }
             finally
             {
@@ -150,18 +145,23 @@ namespace Talneren.Loyalty.BpmCrm.Import.Tests
 
         private string WaitForReminder()
         {
+            return (string)WaitFor(() => Query("SELECT \"SubjectCaption\" FROM \"Reminding\" WHERE \"ContactId\" = $1", _userId))[0][0];
+        }
+
+        private static List<T> WaitFor<T>(Func<List<T>> read)
+        {
             for (var i = 0; i < 300; i++)
             {
-                var rows = Query("SELECT \"SubjectCaption\" FROM \"Reminding\" WHERE \"ContactId\" = $1", _userId);
+                var rows = read();
                 if (rows.Count > 0)
                 {
-                    return (string)rows[0][0];
+                    return rows;
                 }
 
                 Thread.Sleep(100);
             }
 
-            throw new TimeoutException("No reminder within 30 s");
+            throw new TimeoutException("Nothing within 30 s");
         }
 
         private List<string> Logs()
