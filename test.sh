@@ -6,7 +6,12 @@ cd "$(dirname "$0")"
 if ! command -v pg_ctlcluster >/dev/null; then
     apt-get update && apt-get install -y postgresql
 fi
-pg_ctlcluster 15 main status >/dev/null || pg_ctlcluster 15 main start
+# A server killed without a stop leaves its pid file, whose pid another process may now hold: ask the
+# server itself, start it where none answers (start drops a stale pid file), and wait while it restarts.
+for try in $(seq 30); do
+    pg_isready -q && break
+    pg_ctlcluster 15 main start || sleep 1
+done
 runuser -u postgres -- psql -q -v ON_ERROR_STOP=1 <<'SQL'
 DROP DATABASE IF EXISTS loyalty WITH (FORCE);
 DROP ROLE IF EXISTS loyalty;
