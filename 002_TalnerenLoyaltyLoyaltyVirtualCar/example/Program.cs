@@ -2,9 +2,7 @@
 // file of the class's changed fields, issuer id, origin, and where to write the pass.
 using System;
 using System.IO;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using GoogleWallet;
@@ -33,11 +31,7 @@ appleWalletService.SetCredentials(wwdr.Export(X509ContentType.Cert));
 File.WriteAllBytes(args[5], appleWalletService.GetCard(template, cardNumber));
 Console.WriteLine($"Pass written to {args[5]}");
 
-var portFinder = new TcpListener(IPAddress.Loopback, 0);
-portFinder.Start();
-var port = ((IPEndPoint)portFinder.LocalEndpoint).Port;
-portFinder.Stop();
-using var tokenEndpoint = new TokenEndpoint(port);
+using var tokenEndpoint = new TokenEndpoint();
 using var serviceAccountKey = RSA.Create(2048);
 var googlePayService = new GooglePayService(new JsonRequest(new HttpClient(new WalletObjectsHandler())));
 googlePayService.SetCredentials(args[3], tokenEndpoint.ServiceAccountKey(serviceAccountKey));

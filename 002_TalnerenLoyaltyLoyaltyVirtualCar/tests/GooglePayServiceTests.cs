@@ -1,8 +1,6 @@
 using System;
 using System.Buffers.Text;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
@@ -17,7 +15,7 @@ namespace Talneren.Loyalty.LoyaltyVirtualCards.Tests
 {
     public class GooglePayServiceTests
     {
-        private static readonly TokenEndpoint Tokens = new TokenEndpoint(FreePort());
+        private static readonly TokenEndpoint Tokens = new TokenEndpoint();
         private readonly RSA _key = RSA.Create(2048);
         private readonly GooglePayService _service = new GooglePayService(new JsonRequest(new HttpClient(new WalletObjectsHandler())));
 
@@ -62,15 +60,6 @@ namespace Talneren.Loyalty.LoyaltyVirtualCards.Tests
             var loyaltyObject = jwt.GetProperty("payload").GetProperty("loyaltyObjects")[0];
             Assert.Equal("3388.2300000000017", loyaltyObject.GetProperty("id").GetString());
             Assert.Equal("3388.gold", loyaltyObject.GetProperty("classId").GetString());
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

@@ -1,8 +1,9 @@
-// Stand-in for Google's OAuth token service: listens on loopback and answers a service account's
-// JWT-bearer token request with a fresh bearer token.
+// Stand-in for Google's OAuth token service: listens on a free loopback port and answers a service
+// account's JWT-bearer token request with a fresh bearer token.
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
@@ -15,8 +16,12 @@ namespace GoogleWallet
         private readonly HttpListener _listener = new HttpListener();
         private readonly string _tokenUri;
 
-        public TokenEndpoint(int port)
+        public TokenEndpoint()
         {
+            var portFinder = new TcpListener(IPAddress.Loopback, 0);
+            portFinder.Start();
+            var port = ((IPEndPoint)portFinder.LocalEndpoint).Port;
+            portFinder.Stop();
             _tokenUri = $"http://localhost:{port}/token";
             _listener.Prefixes.Add($"http://localhost:{port}/");
             _listener.Start();
