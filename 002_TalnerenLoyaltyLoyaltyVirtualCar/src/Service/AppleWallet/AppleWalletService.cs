@@ -61,8 +61,7 @@ namespace Talneren.Loyalty.LoyaltyVirtualCards.Service.AppleWallet
             request.Images.Add(PassbookImage.Strip2X, DecodeUrlBase64(template.Strip2X));
             request.Images.Add(PassbookImage.Strip3X, DecodeUrlBase64(template.Strip3X));
 
-            var card = _passGenerator.Generate(request);
-            return card;
+            return _passGenerator.Generate(request);
         }
 
         /// <summary>

@@ -14,9 +14,7 @@ namespace Talneren.Loyalty.LoyaltyVirtualCards.Service.GenerateCard
 
         public string Generate()
         {
-            var number = GenerateNumber();
-    
-            return number;
+            return GenerateNumber();
         }
         
         private static string GenerateNumber()

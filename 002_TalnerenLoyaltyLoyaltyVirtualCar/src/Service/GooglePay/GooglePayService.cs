@@ -67,8 +67,7 @@ namespace Talneren.Loyalty.LoyaltyVirtualCards.Service.GooglePay
                     Formatting = Formatting.Indented
                 });
 
-            var requestResult = await _jsonRequest.PostAsync(loyaltyClassString, httpInfo);
-            return requestResult;
+            return await _jsonRequest.PostAsync(loyaltyClassString, httpInfo);
         }
 
         public async Task<string> UpdateLoyaltyClass(GooglePayLoyaltyClass loyaltyClass)
@@ -89,8 +88,7 @@ namespace Talneren.Loyalty.LoyaltyVirtualCards.Service.GooglePay
                     Formatting = Formatting.Indented
                 });
 
-            var requestResult = await _jsonRequest.PatchAsync(loyaltyClassString, httpInfo);
-            return requestResult;
+            return await _jsonRequest.PatchAsync(loyaltyClassString, httpInfo);
         }
         
         public string GetLoyaltyObjectUrl(GooglePayLoyaltyObject loyaltyObject, string originUrl)
@@ -117,7 +115,7 @@ namespace Talneren.Loyalty.LoyaltyVirtualCards.Service.GooglePay
 
             // Blocks on the async token call with .Result, which stalls a thread and can deadlock
             // under a synchronization context.
-            return ((ITokenAccess) credential.UnderlyingCredential).GetAccessTokenForRequestAsync().Result;
+            return credential.UnderlyingCredential.GetAccessTokenForRequestAsync().Result;
         }
 
         private static string GenerateSignedJwt(GooglePayJwt jwt, ServiceAccountCredential credential)
@@ -135,17 +133,15 @@ namespace Talneren.Loyalty.LoyaltyVirtualCards.Service.GooglePay
             
             // JWT segments use base64url: '+' becomes '-', '/' becomes '_', and '=' padding is
             // dropped.
-            var encodedHeader = Convert.ToBase64String(Encoding.UTF8.GetBytes((string) header))
+            var encodedHeader = Convert.ToBase64String(Encoding.UTF8.GetBytes(header))
                 .Replace('+', '-').Replace('/', '_').Replace("=", "");
-            var body = Convert.ToBase64String(Encoding.UTF8.GetBytes((string) stringPayload))
+            var body = Convert.ToBase64String(Encoding.UTF8.GetBytes(stringPayload))
                 .Replace('+', '-').Replace('/', '_').Replace("=", "");
             // The signature covers the ASCII string "header.body", not the raw JSON.
             string signature = credential.CreateSignature(Encoding.UTF8.GetBytes(encodedHeader + '.' + body))
                 .Replace('+', '-').Replace('/', '_').Replace("=", "");
 
-            var JWT = $"{encodedHeader}.{body}.{signature}";
-
-            return JWT;
+            return $"{encodedHeader}.{body}.{signature}";
         }
     }
 }
