@@ -20,7 +20,7 @@ namespace Talneren.Loyalty.BpmCrm.Import
 
         public void Write(string text, string stackTrace = null)
         {
-            var update = new Insert(_userConnection)
+            var insert = new Insert(_userConnection)
                 .Into("ExcelImportLog")
                 .Set("MessageText", Column.Parameter(text))
                 .Set("Name", Column.Parameter(_fileName));
@@ -28,10 +28,10 @@ namespace Talneren.Loyalty.BpmCrm.Import
             // column at its database default.
             if (stackTrace != null)
             {
-                update.Set("StackTrace", Column.Parameter(stackTrace));
+                insert.Set("StackTrace", Column.Parameter(stackTrace));
             }
 
-            update.Execute();
+            insert.Execute();
         }
     }
 }

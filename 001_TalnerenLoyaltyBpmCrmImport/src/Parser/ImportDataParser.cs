@@ -9,22 +9,22 @@ namespace Talneren.Loyalty.BpmCrm.Import.Parser
     public class ImportDataParser<T> : IImportDataParser<T> where T : new()
     {
         private readonly IExcelParsingUtils _parsingUtils;
-        public ImportDataParser(IExcelParsingUtils parserUtils)
+        public ImportDataParser(IExcelParsingUtils parsingUtils)
         {
-            _parsingUtils = parserUtils;
+            _parsingUtils = parsingUtils;
         }
         public List<T> Parse(
             List<List<ImportDataDto>> importData,
             Dictionary<string, Action<T, string, IExcelParsingUtils>> config)
         {
             var result = new List<T>();
-            foreach (var rows in importData)
+            foreach (var row in importData)
             {
                 var entity = new T();
-                foreach (var row in rows)
+                foreach (var cell in row)
                 {
-                    var index = row.Index;
-                    var value = row.Value;
+                    var index = cell.Index;
+                    var value = cell.Value;
                     // Cells in columns that have no config entry are ignored. Their properties
                     // keep the defaults from new T().
                     if (config.ContainsKey(index))
